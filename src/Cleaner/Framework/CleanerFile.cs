@@ -531,6 +531,7 @@ namespace Cleaner.Framework
             if (File.Exists(this.CurrentPathAndFileName)&& EncryptFile && !CurrentlyEncryptedFile)
             {
                 EncryptFileTools.Encrypt(this.EncryptionKey, this.CurrentPathAndFileName, this.FilePath + "tempFile.enc", true);
+                this.CurrentEncryptionKey = this.EncryptionKey;
                 this.CurrentlyEncryptedFile = true;
             }
         }

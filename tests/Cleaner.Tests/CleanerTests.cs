@@ -1,0 +1,180 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using Cleaner.Framework;
+using Xunit;
+
+//the users and file records are shared files in the program's folder
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Cleaner.Tests
+{
+    public class CleanerTests : IDisposable
+    {
+        private readonly string _folder = @"\tmp\cleaner-tests\" + Guid.NewGuid().ToString("N");
+        private readonly byte[] _plain = new byte[2500];
+
+        public CleanerTests()
+        {
+            Directory.CreateDirectory(_folder);
+            new Random(7).NextBytes(_plain);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        private CleanerFile NewFile(string ownerUserName)
+        {
+            File.WriteAllBytes(_folder + @"\photo.jpg", _plain);
+            CleanerFile file = new CleanerFile();
+            file.FileName = _folder + @"\photo.jpg";
+            file.OwnerUserName = ownerUserName;
+            return file;
+        }
+
+        //the names in the folder, whatever separator the host puts before them
+        private string[] FileNames()
+        {
+            return Array.ConvertAll(Directory.GetFiles(_folder), Path.GetFileName);
+        }
+
+        [Fact]
+        public void HideFileManglesAndEncryptsAndUnHideFileRestores()
+        {
+            Entity user = new Entity();
+            user.UserName = "hide-test";
+            user.Password = "secret";
+            user.Save();
+            CleanerFile file = NewFile("hide-test");
+            file.EncryptFileName = true;
+            file.EncryptFile = true;
+
+            file.HideFile("hide-test", "secret");
+
+            string hiddenName = file.ID + "." + ConfigService.Instance.HiddenFileNameEnding;
+            Assert.Equal(new[] { hiddenName }, FileNames());
+            Assert.NotEqual(_plain, File.ReadAllBytes(_folder + @"\" + hiddenName));
+            Assert.Equal(FileStatus.Hidden, file.Status);
+            Assert.Equal(FileAttributes.Hidden, file.AttributesCurrent);
+            Assert.Equal("secrethide-test", file.GetCurrentEncryptionKey);
+
+            file.UnHideFile("hide-test", "secret");
+
+            Assert.Equal(new[] { "photo.jpg" }, FileNames());
+            Assert.Equal(_plain, File.ReadAllBytes(_folder + @"\photo.jpg"));
+            Assert.Equal(FileStatus.Visible, file.Status);
+            Assert.False(file.GetFileEncryptionStatus);
+            Assert.False(file.GetFileNameEncryptionStatus);
+        }
+
+        [Fact]
+        public void EncryptAndDecryptChangeTheFileInPlace()
+        {
+            CleanerFile file = NewFile("");
+            file.EncryptionKey = "key";
+
+            file.Encrypt();
+            Assert.True(file.GetFileEncryptionStatus);
+            Assert.Equal(new[] { "photo.jpg" }, FileNames());
+            Assert.NotEqual(_plain, File.ReadAllBytes(_folder + @"\photo.jpg"));
+
+            file.Decrypt();
+            Assert.False(file.GetFileEncryptionStatus);
+            Assert.Equal(new[] { "photo.jpg" }, FileNames());
+            Assert.Equal(_plain, File.ReadAllBytes(_folder + @"\photo.jpg"));
+        }
+
+        [Fact]
+        public void DecryptWithAnotherKeyIsRefusedAndLeavesTheFile()
+        {
+            CleanerFile file = NewFile("");
+            file.EncryptionKey = "key";
+            file.Encrypt();
+            byte[] encrypted = File.ReadAllBytes(_folder + @"\photo.jpg");
+
+            file.EncryptionKey = "another key";
+            Assert.Throws<CryptographicException>(() => file.Decrypt());
+
+            Assert.Equal(new[] { "photo.jpg" }, FileNames());
+            Assert.Equal(encrypted, File.ReadAllBytes(_folder + @"\photo.jpg"));
+            Assert.True(file.GetFileEncryptionStatus);
+        }
+
+        [Fact]
+        public void ManglePhysicalNameRenamesTheFileToItsId()
+        {
+            CleanerFile file = NewFile("");
+            file.EncryptFileName = true;
+
+            file.ManglePhysicalName();
+
+            string mangledName = file.ID + "." + ConfigService.Instance.HiddenFileNameEnding;
+            Assert.Equal(mangledName, file.GetCurrentFileName);
+            Assert.Equal(new[] { mangledName }, FileNames());
+            Assert.Equal(_plain, File.ReadAllBytes(_folder + @"\" + mangledName));
+        }
+
+        [Fact]
+        public void StateOfAPresentASmallAndAMissingFile()
+        {
+            CleanerFile file = NewFile("");
+            Assert.Equal(_folder + @"\", file.FilePath);
+            Assert.Equal("photo.jpg", file.FileNameWithoutPath);
+            Assert.Equal(CleanerFileWarning.NoErrors, file.PhysicalFileMissing);
+            Assert.Equal(2, file.FileSize);
+
+            File.WriteAllBytes(file.FileName, new byte[10]);
+            Assert.Equal(1, file.FileSize);
+
+            File.Delete(file.FileName);
+            Assert.Equal(CleanerFileWarning.FileMissing, file.PhysicalFileMissing);
+            Assert.Equal(1, file.FileSize);
+        }
+
+        [Fact]
+        public void SaveStoresTheRecordWhereANewInstanceReplacesIt()
+        {
+            CleanerFile file = NewFile("");
+            string recordPath = Application.StartupPath + @"\" + file.ID + ".xml";
+
+            file.Save();
+            Assert.Equal(FileStatus.Visible, ReadRecord(recordPath).Status);
+
+            file.Status = FileStatus.Public;
+            file.Save();
+            CleanerFile stored = ReadRecord(recordPath);
+            Assert.Equal(FileStatus.Public, stored.Status);
+            Assert.Equal(file.FileName, stored.FileName);
+        }
+
+        private static CleanerFile ReadRecord(string recordPath)
+        {
+            using (FileStream stream = File.OpenRead(recordPath))
+            {
+                return (CleanerFile)new XmlSerializer(typeof(CleanerFile)).Deserialize(stream);
+            }
+        }
+
+        [Fact]
+        public void EntitySaveReplacesTheUserAndReadEntityReadsItBack()
+        {
+            Entity user = new Entity();
+            user.UserName = "settings-test";
+            user.Password = "first";
+            user.Save();
+            user.Password = "second";
+            user.Save();
+
+            Assert.Equal("second", ConfigService.Instance.ReadEntity("settings-test").Password);
+            Assert.Equal(user.ID, ConfigService.Instance.ReadEntity("settings-test").ID);
+
+            Entity unknown = ConfigService.Instance.ReadEntity("nobody-" + Guid.NewGuid());
+            Assert.StartsWith("nobody-", unknown.UserName);
+            Assert.Equal("", unknown.Password);
+        }
+    }
+}
