@@ -11,7 +11,13 @@ using System.Web.Services.Protocols;
 [System.Web.Services.WebServiceBindingAttribute(Name="Authorization serviceSoap", Namespace="http://www.licensing-host.example/auth/")]
 public class Authorizationservice : System.Web.Services.Protocols.SoapHttpClientProtocol {
     public Authorizationservice() {
-        this.Url = "https://www.licensing-host.example/webscr/auth.asmx";
+        string urlSetting = System.Configuration.ConfigurationManager.AppSettings["AuthorizationServiceUrl"];
+        if ((urlSetting != null)) {
+            this.Url = urlSetting;
+        }
+        else {
+            this.Url = "https://www.licensing-host.example/webscr/auth.asmx";
+        }
     }
 
     [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.licensing-host.example/auth/AuthorizeFilePhantom", RequestNamespace="http://www.licensing-host.example/auth/", ResponseNamespace="http://www.licensing-host.example/auth/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]

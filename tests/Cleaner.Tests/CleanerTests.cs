@@ -1,4 +1,6 @@
 using System;
+using System.Configuration;
+using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography;
 using System.Windows.Forms;
@@ -175,6 +177,30 @@ namespace Cleaner.Tests
             Entity unknown = ConfigService.Instance.ReadEntity("nobody-" + Guid.NewGuid());
             Assert.StartsWith("nobody-", unknown.UserName);
             Assert.Equal("", unknown.Password);
+        }
+
+        [Fact]
+        public void AuthenticateApplicationSendsTheKeyAndReturnsTheRefusal()
+        {
+            string port = new Uri(ConfigurationManager.AppSettings["AuthorizationServiceUrl"]).Port.ToString();
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(Application.StartupPath, "LicenceService.exe") + "\" " + port);
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            using (Process licenceService = Process.Start(start))
+            {
+                try
+                {
+                    licenceService.StandardOutput.ReadLine();
+                    Guid key = Guid.NewGuid();
+
+                    Assert.Equal("", WebServiceAccessor.AuthenticateApplication(key));
+                    Assert.EndsWith("for key " + key.ToString(), licenceService.StandardOutput.ReadLine());
+                }
+                finally
+                {
+                    licenceService.Kill();
+                }
+            }
         }
     }
 }
