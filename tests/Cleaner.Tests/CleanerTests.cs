@@ -3,6 +3,7 @@ using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Cleaner.Framework;
@@ -201,6 +202,23 @@ namespace Cleaner.Tests
                     licenceService.Kill();
                 }
             }
+        }
+
+        [Fact]
+        public void HiPerfTimerTimesASleepAndWritesTheNote()
+        {
+            string log = Application.StartupPath + @"\timer-test.txt";
+            File.Delete(log);
+            HiPerfTimer timer = new HiPerfTimer();
+
+            timer.Start();
+            Thread.Sleep(50);
+            timer.Stop("timer-test", "a short sleep");
+
+            Assert.True(timer.Duration >= 0.05, "Duration " + timer.Duration);
+            string written = File.ReadAllText(log);
+            Assert.Contains("Event: a short sleep", written);
+            Assert.Contains("Total Time: " + timer.Duration, written);
         }
     }
 }
