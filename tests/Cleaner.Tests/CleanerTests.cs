@@ -64,14 +64,18 @@ namespace Cleaner.Tests
             Assert.Equal(FileStatus.Hidden, file.Status);
             Assert.Equal(FileAttributes.Hidden, file.AttributesCurrent);
             Assert.Equal("secrethide-test", file.GetCurrentEncryptionKey);
+            //the record keeps no key, yet a record read back from it unhides the file
+            string recordPath = Application.StartupPath + @"\" + file.ID + ".xml";
+            Assert.DoesNotContain("secret", File.ReadAllText(recordPath));
+            CleanerFile stored = ReadRecord(recordPath);
 
-            file.UnHideFile("hide-test", "secret");
+            stored.UnHideFile("hide-test", "secret");
 
             Assert.Equal(new[] { "photo.jpg" }, FileNames());
             Assert.Equal(_plain, File.ReadAllBytes(_folder + @"\photo.jpg"));
-            Assert.Equal(FileStatus.Visible, file.Status);
-            Assert.False(file.GetFileEncryptionStatus);
-            Assert.False(file.GetFileNameEncryptionStatus);
+            Assert.Equal(FileStatus.Visible, stored.Status);
+            Assert.False(stored.GetFileEncryptionStatus);
+            Assert.False(stored.GetFileNameEncryptionStatus);
         }
 
         [Fact]
@@ -81,14 +85,16 @@ namespace Cleaner.Tests
             file.EncryptionKey = "key";
 
             file.Encrypt();
+            //the encrypted file loses its association with the program that opens photos
+            string encryptedName = "photo." + ConfigService.Instance.HiddenFileNameEnding;
             Assert.True(file.GetFileEncryptionStatus);
-            Assert.Equal(new[] { "photo.jpg" }, FileNames());
-            Assert.NotEqual(_plain, File.ReadAllBytes(_folder + @"\photo.jpg"));
+            Assert.Equal(new[] { encryptedName }, FileNames());
+            Assert.NotEqual(_plain, File.ReadAllBytes(_folder + @"\" + encryptedName));
 
             file.Decrypt();
             Assert.False(file.GetFileEncryptionStatus);
-            Assert.Equal(new[] { "photo.jpg" }, FileNames());
-            Assert.Equal(_plain, File.ReadAllBytes(_folder + @"\photo.jpg"));
+            Assert.Equal(new[] { encryptedName }, FileNames());
+            Assert.Equal(_plain, File.ReadAllBytes(_folder + @"\" + encryptedName));
         }
 
         [Fact]
@@ -97,13 +103,14 @@ namespace Cleaner.Tests
             CleanerFile file = NewFile("");
             file.EncryptionKey = "key";
             file.Encrypt();
-            byte[] encrypted = File.ReadAllBytes(_folder + @"\photo.jpg");
+            string encryptedPath = file.CurrentPathAndFileName;
+            byte[] encrypted = File.ReadAllBytes(encryptedPath);
 
             file.EncryptionKey = "another key";
             Assert.Throws<CryptographicException>(() => file.Decrypt());
 
-            Assert.Equal(new[] { "photo.jpg" }, FileNames());
-            Assert.Equal(encrypted, File.ReadAllBytes(_folder + @"\photo.jpg"));
+            Assert.Equal(new[] { Path.GetFileName(encryptedPath) }, FileNames());
+            Assert.Equal(encrypted, File.ReadAllBytes(encryptedPath));
             Assert.True(file.GetFileEncryptionStatus);
         }
 
@@ -135,6 +142,9 @@ namespace Cleaner.Tests
 
             File.Delete(file.FileName);
             Assert.Equal(CleanerFileWarning.FileMissing, file.PhysicalFileMissing);
+            Assert.Equal(1, file.FileSize);
+
+            file.FileName = _folder + @"\gone\photo.jpg";
             Assert.Equal(1, file.FileSize);
         }
 

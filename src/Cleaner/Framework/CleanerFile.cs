@@ -53,6 +53,7 @@ namespace Cleaner.Framework
                 _mangledNameExtension = value;
             }
         }
+        [XmlIgnore]
         public string EncryptionKey
         {
             get
@@ -182,7 +183,7 @@ namespace Cleaner.Framework
                         return 1;
                     }
                 }
-                catch (FileNotFoundException)
+                catch (IOException)
                 {
                     return 1;
                 }
@@ -205,7 +206,7 @@ namespace Cleaner.Framework
             }
         }
         [XmlElement("CurrentlyEncryptedFile")]
-        protected bool CurrentlyEncryptedFile
+        public bool CurrentlyEncryptedFile
         {
             get
             {
@@ -368,7 +369,7 @@ namespace Cleaner.Framework
             }
         }
         [XmlElement("CurrentlyEncryptedFileName")]
-        protected bool CurrentlyEncryptedFileName
+        public bool CurrentlyEncryptedFileName
         {
             get
             {
@@ -387,7 +388,7 @@ namespace Cleaner.Framework
 			}
 		}
         [XmlElement("CurrentFileName")]
-        protected string CurrentFileName
+        public string CurrentFileName
         {
             get
             {
@@ -540,7 +541,7 @@ namespace Cleaner.Framework
         //This is done before encryption to get rid of the hard file association
         private void RenameFileWithAppExtension()
         {
-            if (Path.GetExtension(GetCurrentFullFilePathWithName) != this.FileExtension)
+            if (Path.GetExtension(GetCurrentFullFilePathWithName) == this.FileExtension)
             {
                 try
                 {
@@ -589,6 +590,7 @@ namespace Cleaner.Framework
                     }
                     catch
                     {
+                        Status = FileStatus.Hidden;
                     }
                 }
             }
