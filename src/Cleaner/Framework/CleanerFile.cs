@@ -10,7 +10,7 @@ namespace Cleaner.Framework
     [XmlRoot("File")]
     public class CleanerFile
     {
-        #region Feilds
+        #region Fields
         protected string _fileName = "Invalid";
         protected DateTime _addDate = DateTime.Now;
         protected DateTime _modDate = DateTime.Now;
@@ -30,7 +30,7 @@ namespace Cleaner.Framework
         protected bool _physicalFileMissing = false;
         protected long _fileSize = 0;
         protected bool _encryptFile = false;
-        protected bool _currentlyEncrytpedFile = false;
+        protected bool _currentlyEncryptedFile = false;
         protected Guid _id = Guid.NewGuid();
         protected string _currentFileName = "";
         protected bool _currentlyEncryptedFileName = false;
@@ -210,11 +210,11 @@ namespace Cleaner.Framework
         {
             get
             {
-                return _currentlyEncrytpedFile;
+                return _currentlyEncryptedFile;
             }
             set
             {
-                _currentlyEncrytpedFile = value;
+                _currentlyEncryptedFile = value;
             }
         }
         public bool GetFileEncryptionStatus

@@ -24,7 +24,7 @@ namespace Cleaner.Framework
         private string _secAnswer1 = "";
         private string _secAnswer2 = "";
         //Setting a max size for the Encrypted files being got and placed on desktop
-        private int _setEncrptOptionMax = 500;
+        private int _setEncryptOptionMax = 500;
         private bool _remindedOfExtraEncryptTime = false;
         private bool _setEncryptFolderOption = false;
         private bool _encryptFilesByDefaultOption = false;
@@ -156,11 +156,11 @@ namespace Cleaner.Framework
         {
             get
             {
-                return _setEncrptOptionMax;
+                return _setEncryptOptionMax;
             }
             set
             {
-                _setEncrptOptionMax = value;
+                _setEncryptOptionMax = value;
             }
         }
         #endregion
