@@ -170,10 +170,9 @@ namespace Cleaner.Framework
                 try
                 {
                     FileStream openFile = File.OpenRead(CurrentPathAndFileName);
-                    long _fileSizeBits = openFile.Length;
+                    long fileSizeBytes = openFile.Length;
                     openFile.Close();
-                    long _fileSizeKB = _fileSizeBits / 1000;
-                    _fileSize = _fileSizeKB;
+                    _fileSize = fileSizeBytes / 1000;
                     if (_fileSize > 1)
                     {
                         return _fileSize;
@@ -301,7 +300,7 @@ namespace Cleaner.Framework
         {
             get
             {
-                string encapsNull = "";
+                string nameWithoutPath = "";
                 int slashPos = 0;
 
                 for (int i = 0; i < _fileName.Length; i++)
@@ -314,10 +313,10 @@ namespace Cleaner.Framework
 
                 for (int i = slashPos + 1; i < _fileName.Length; i++)
                 {
-                    encapsNull += "" + _fileName[i];
+                    nameWithoutPath += _fileName[i];
                 }
 
-                return encapsNull;
+                return nameWithoutPath;
             }
         }
         [XmlElement("AddDate")]
@@ -547,8 +546,8 @@ namespace Cleaner.Framework
                 {
                     //take the file name, with its full path and just keep the ending
                     string fileName = Path.GetFileNameWithoutExtension(this.CurrentPathAndFileName) + "." + this.MangledNameExtension;
-                    FileInfo _file = new FileInfo(this.GetCurrentFullFilePathWithName);
-                    _file.MoveTo(this.FilePath + fileName);
+                    FileInfo file = new FileInfo(this.GetCurrentFullFilePathWithName);
+                    file.MoveTo(this.FilePath + fileName);
                     this.CurrentFileName = fileName;
                     this.CurrentlyEncryptedFileName = true;
                 }
@@ -583,8 +582,8 @@ namespace Cleaner.Framework
                 {
                     try
                     {
-                        FileInfo _file = new FileInfo(FilePath + CurrentFileName);
-                        _file.MoveTo(FileName);
+                        FileInfo file = new FileInfo(FilePath + CurrentFileName);
+                        file.MoveTo(FileName);
                         CurrentFileName = this.FileName;
                         CurrentlyEncryptedFileName = false;
                     }
