@@ -421,22 +421,16 @@ namespace Cleaner.Framework
         {
             get
             {
-                string path = "";
                 int lastSlash = this.FileName.LastIndexOf(@"\");
-                path = this.FileName.Substring(0, lastSlash + 1);
-
-                return path;
+                return this.FileName.Substring(0, lastSlash + 1);
             }
         }
         public string FilePathWithoutTrailingSlash
         {
             get
             {
-                string path = "";
                 int lastSlash = this.FileName.LastIndexOf(@"\");
-                path = this.FileName.Substring(0, lastSlash );
-
-                return path;
+                return this.FileName.Substring(0, lastSlash );
             }
         }
         public string GetCurrentFullFilePathWithName
@@ -460,8 +454,7 @@ namespace Cleaner.Framework
 
         public static string GenerateEncryptionKeyStatic(string key1, string key2)
         {
-            string encryptionKey = key2 + key1;
-            return encryptionKey;
+            return key2 + key1;
         }
 
         public void HideFile(string userName, string password)

@@ -58,7 +58,7 @@ namespace Cleaner.Framework
         {
             get
             {
-                return (double)(stopTime - startTime) / (double)freq;
+                return (double)(stopTime - startTime) / freq;
             }
         }
     }
